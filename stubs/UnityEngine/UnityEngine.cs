@@ -76,7 +76,7 @@ namespace UnityEngine {
 
     public void SendMessage(string methodName) {
       foreach (Component component in _components.ToArray()) {
-        component.receive(methodName);
+        component.Receive(methodName);
       }
     }
   }
@@ -85,7 +85,7 @@ namespace UnityEngine {
     public GameObject gameObject { get; internal set; }
 
     // Calls the named method without arguments, public or not, as the engine sends its messages.
-    internal void receive(string methodName) {
+    internal void Receive(string methodName) {
       for (Type type = GetType(); type != null; type = type.BaseType) {
         MethodInfo method = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public |
           BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
@@ -106,7 +106,7 @@ namespace UnityEngine {
         bool wasEnabled = _enabled;
         _enabled = value;
         if (wasEnabled && !value) {
-          receive("OnDisable");
+          Receive("OnDisable");
         }
       }
     }
@@ -118,7 +118,7 @@ namespace UnityEngine {
       while (routine.MoveNext()) {
         WWW www = routine.Current as WWW;
         if (www != null) {
-          www.wait();
+          www.Wait();
         }
       }
     }
@@ -199,7 +199,7 @@ namespace UnityEngine {
       foreach (Object obj in Object.live.ToArray()) {
         MonoBehaviour behaviour = obj as MonoBehaviour;
         if (behaviour != null) {
-          behaviour.receive("OnApplicationQuit");
+          behaviour.Receive("OnApplicationQuit");
         }
       }
     }

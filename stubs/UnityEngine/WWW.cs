@@ -63,7 +63,7 @@ namespace UnityEngine {
       }
     }
 
-    internal void wait() {
+    internal void Wait() {
       _request.Wait();
     }
   }
