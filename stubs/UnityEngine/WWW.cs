@@ -50,6 +50,7 @@ namespace UnityEngine {
       _request = send(request);
     }
 
+    // A client per request, so that each one takes HttpClient.DefaultProxy as it is set now.
     private async Task send(HttpRequestMessage request) {
       try {
         using (HttpClient client = new HttpClient())
