@@ -86,6 +86,13 @@ public class AnalyticsTests : IClassFixture<AnalyticsTests.Collector> {
     has(hits[0], "ec=Menu", "ea=Profile.Switch", "el=", "ev=2", "cd3=Hard");
     has(hits[1], "ec=Scene", "ea=Item.Used.InError", "el=Key", "cd1=Attic", "cd2=Key", "cd3=Hard", "cd4=Door");
     has(hits[2], "ec=Menu", "ea=Profile.Add", "el=", "ev=3");
+
+    hits = send(() => {
+      HogAnalytics.switchProfile(1, null);
+      HogAnalytics.collectJournalNote("Map");
+    }, out log);
+    Assert.Equal(2, hits.Count);
+    has(hits[1], "ea=Collect.Note", "cd2=Map", "cd3=");
   }
 
   [Fact]

@@ -93,8 +93,9 @@ namespace Veltalia {
         }
 
         foreach (DictionaryEntry j in queued.data) {
-          // Every value is sent through ToString, so any value set to null would throw here.
-          form.AddField(j.Key.ToString(), j.Value.ToString());
+          // Every value is sent as a string; a value set to null, such as a difficulty not chosen yet,
+          // goes out empty.
+          form.AddField(j.Key.ToString(), Convert.ToString(j.Value));
         }
 
         Hashtable headers = form.headers;
@@ -361,8 +362,10 @@ namespace Veltalia {
         return;
       }
 
-      // _userAgent is set only on these platforms; on any other it keeps its earlier value, which
-      // may be null.
+      // These platforms name themselves in the agent; any other, such as a Linux player, gets this
+      // one.
+      _userAgent = "Mozilla/5.0 (" + SystemInfo.operatingSystem + ") AppleWebKit/537.31 (KHTML, like Gecko) Unity";
+
       if (Application.platform == RuntimePlatform.OSXEditor) {
         _userAgent = "Mozilla/5.0 (UnityEditor;" + SystemInfo.operatingSystem + ") AppleWebKit/537.31 (KHTML, like Gecko) Unity";
       }
