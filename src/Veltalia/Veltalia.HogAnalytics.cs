@@ -11,11 +11,11 @@ namespace Veltalia {
   // Veltalia's interface to Google Analytics
   public class HogAnalytics {
     // Custom dimensions
-    private const String _efScene = "cd1";
     /// <summary>
     /// Custom dimension slots sent with events; cd5 is not used here, so a new dimension needs a
     /// free index that matches the property's setup.
     /// </summary>
+    private const String _efScene = "cd1";
     private const String _efItem = "cd2";
     private const String _efDifficulty = "cd3";
     private const String _efItem2 = "cd4";
